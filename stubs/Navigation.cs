@@ -142,7 +142,7 @@ namespace TalraRel
 		{
 			int Bound = Array.IndexOf(Bounds, Name);
 			if (Bound >= 0)
-				return Type == "rect" || Type == "box" ? V.ElementAtOrDefault(Bound) : (object)null;
+				return IsBox ? V.ElementAtOrDefault(Bound) : (object)null;
 			switch (Name)
 			{
 				case "Parent": return Parent;
@@ -241,6 +241,7 @@ namespace TalraRel
 		#endregion Tree
 
 		#region Geometry
+		bool IsBox { get { return Type == "rect" || Type == "box"; } }
 		bool IsRadius { get { return Type == "radius" || Type == "sphere"; } }
 		bool IsTriangle { get { return Type == "triangle" || Type == "prism"; } }
 
@@ -257,7 +258,7 @@ namespace TalraRel
 		{
 			get
 			{
-				if (Type == "rect" || Type == "box")
+				if (IsBox)
 					return Enumerable.Range(0, 3).Select(Axis => 2 * Axis + 1 < V.Length ? (V[2 * Axis] + V[2 * Axis + 1]) / 2 : 0).ToArray();
 				if (IsTriangle)
 					return Enumerable.Range(0, 3).Select(Axis => (V[Axis] + V[Axis + 3] + V[Axis + 6]) / 3).ToArray();
@@ -274,7 +275,7 @@ namespace TalraRel
 			double[] Centre = Center;
 			return Enumerable.Range(0, 3).Select(Axis =>
 			{
-				if (Type == "rect" || Type == "box")
+				if (IsBox)
 					return 2 * Axis + 1 < V.Length ? new[] { Math.Min(V[2 * Axis], V[2 * Axis + 1]), Math.Max(V[2 * Axis], V[2 * Axis + 1]) } : new[] { -Open, Open };
 				if (IsTriangle)
 					return Axis == 2 && Type == "triangle" ? new[] { -Open, Open } : new[] { V.Where((Value, i) => i % 3 == Axis).Min(), V.Where((Value, i) => i % 3 == Axis).Max() };
