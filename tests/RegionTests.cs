@@ -36,6 +36,7 @@ namespace Tests
 			Box Crate = World.AddBox("Crate", 0, 1, 0, 2, 0, 3, 0);
 			Triangle Slope = World.AddTriangle("Slope", 0, 0, 0, 3, 0, 0, 0, 3, 0, 0);
 			Prism Wedge = World.AddPrism("Wedge", 0, 0, 0, 3, 0, 1, 0, 3, 2, 0);
+			Assert.IsType<Aggregate>(Group.AddAggregate("Pool", 0));
 			Assert.Equal(new[] { "point", "aggregate", "radius", "rect", "box", "triangle", "prism" }, new Region[] { Spot, Group, Ring, Field, Crate, Slope, Wedge }.Select(Region => Region.Type));
 			Assert.Equal("TreeWorld.Group.Ball", Ball.FQN);
 			Assert.StartsWith("point", Spot.Name);

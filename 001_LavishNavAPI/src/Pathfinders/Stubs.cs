@@ -22,7 +22,7 @@ namespace LavishNavAPI.Pathfinders
 			IntPtr ptr = LavishVM.GetAPI("LavishNav", "SelectPath", 1u);
 			// A zero pointer means the export is unavailable; the call reports failure and the
 			// stub stays in place to retry next time.
-			if (ptr.ToInt32() == 0)
+			if (ptr == IntPtr.Zero)
 				return false;
 			// Caching the delegate here means the lookup only happens once per successful resolve.
 			Bootstrapped.SelectPath = (SelectPath)Marshal.GetDelegateForFunctionPointer(ptr, typeof(SelectPath));

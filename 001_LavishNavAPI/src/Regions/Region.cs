@@ -367,17 +367,17 @@ namespace LavishNavAPI.Regions
 		{
 			return new Universe(AddPoint("universe", "auto", X, Y, Z, Flags));
 		}
-		public Universe AddAggregate(string Name, RegionFlags Flags)
+		public Aggregate AddAggregate(string Name, RegionFlags Flags)
 		{
-			return new Universe(AddPoint("aggregate", Name, 0, 0, 0, Flags));
+			return new Aggregate(AddPoint("aggregate", Name, 0, 0, 0, Flags));
 		}
 		public Aggregate AddAggregate(string Name, double X, double Y, double Z, RegionFlags Flags)
 		{
 			return new Aggregate(AddPoint("aggregate", Name, X, Y, Z, Flags));
 		}
-		public Universe AddAggregate(RegionFlags Flags)
+		public Aggregate AddAggregate(RegionFlags Flags)
 		{
-			return new Universe(AddPoint("aggregate", "auto", 0, 0, 0, Flags));
+			return new Aggregate(AddPoint("aggregate", "auto", 0, 0, 0, Flags));
 		}
 		public Aggregate AddAggregate(double X, double Y, double Z, RegionFlags Flags)
 		{
