@@ -15,7 +15,7 @@ namespace LavishNavAPI
 		#region Operators
 		public static implicit operator uint(Connection Connection)
 		{
-			return (uint)Connection.ID;
+			return Connection.ID;
 		}
 		#endregion Operators
 

@@ -22,7 +22,7 @@ namespace LavishNavAPI.Regions
 		/// </summary>
 		public static implicit operator uint(Region Region)
 		{
-			return (uint) Region.ID;
+			return Region.ID;
 		}
 
 		#region Navigation
@@ -225,7 +225,7 @@ namespace LavishNavAPI.Regions
 
 				// The host receives the iterator's DalneVik reference and binds it to this
 				// region's connections.
-				if (!ExecuteMethod("GetConnectionIterator", ((DalneVikObject)Iterator).GetLSReference()))
+				if (!ExecuteMethod("GetConnectionIterator", Iterator.GetLSReference()))
 					return null;
 
 				return Iterator;
